@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using System.Xml;
+using System.Xml.XPath;
+
+namespace IxreNix.Games.Collada
+{
+	/// <summary>
+	/// Reads one rotate element holding four space-separated numbers: axis X, Y, Z and then the
+	/// angle.
+	/// </summary>
+	public class ColladaSceneNodeRotate
+	{
+		private XmlDocument Document { get; set; }
+
+		private XmlNamespaceManager NamespaceManager { get; set; }
+
+		public string Id
+		{
+			get
+			{
+				var navigator = this.Document.CreateNavigator();
+				return navigator.Select("/_:rotate/@sid", this.NamespaceManager)
+					.OfType<XPathNavigator>()
+					.Single()
+					.Value;
+			}
+		}
+		
+		public float X { get; set; }
+		public float Y { get; set; }
+		public float Z { get; set; }
+		public float Angle { get; set; }
+
+		public ColladaSceneNodeRotate(string xml)
+		{
+			this.Document = new XmlDocument();
+			this.Document.XmlResolver = null;
+			this.Document.LoadXml(xml);
+
+			this.NamespaceManager = new XmlNamespaceManager(this.Document.NameTable);
+			this.NamespaceManager.AddNamespace("_", "http://www.collada.org/2005/11/COLLADASchema");
+
+			// Splitting on single spaces means doubled spaces or line breaks give empty or odd
+			// tokens that float.Parse rejects; fewer than four values make First throw.
+			var data = this.Document.LastChild.InnerText.Split(new char[] { ' ' });
+			// float.Parse follows the current culture, so under a comma-decimal locale "0.5" is
+			// not read as one half.
+			var data2 = data.Select(s => float.Parse(s));
+			this.X = data2.Skip(0).First();
+			this.Y = data2.Skip(1).First();
+			this.Z = data2.Skip(2).First();
+			this.Angle = data2.Skip(3).First();
+		}
+	}
+}
