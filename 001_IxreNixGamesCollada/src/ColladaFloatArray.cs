@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
@@ -58,13 +59,13 @@ namespace IxreNix.Games.Collada
 			this.NamespaceManager.AddNamespace("_", "http://www.collada.org/2005/11/COLLADASchema");
 
 			var navigator = this.Document.CreateNavigator();
-			// The element text is split on single spaces, so empty text or repeated spaces give an
-			// empty token and float.Parse throws.
+			// The element text is split on any XML white space and read with the invariant culture,
+			// as COLLADA writes its numbers.
 			this.Array = navigator
 				.Select("/_:float_array", this.NamespaceManager)
 				.OfType<XPathNavigator>()
-				.SelectMany(n => n.InnerXml.Split(new char[] { ' ' } ))
-				.Select(s => float.Parse(s))
+				.SelectMany(n => n.InnerXml.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+				.Select(s => float.Parse(s, CultureInfo.InvariantCulture))
 				.ToArray();
 		}
 	}

@@ -54,13 +54,13 @@ namespace IxreNix.Games.Collada
 					.Single()
 					.ValueAsInt;
 				// Single requires exactly one triangles element with exactly one p; the index text
-				// is split on single spaces.
+				// is split on any XML white space.
 				var indices = navigator
 					.Select("/_:geometry/_:mesh/_:triangles/_:p", this.NamespaceManager)
 					.OfType<XPathNavigator>()
 					.Single()
 					.Value
-					.Split(new char[] { ' ' })
+					.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
 					.Select(s => int.Parse(s));
 				// The queue hands out the indices in order so ParsePrimitive can take them one by
 				// one.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
@@ -41,12 +42,10 @@ namespace IxreNix.Games.Collada
 			this.NamespaceManager = new XmlNamespaceManager(this.Document.NameTable);
 			this.NamespaceManager.AddNamespace("_", "http://www.collada.org/2005/11/COLLADASchema");
 
-			// Splitting on single spaces means doubled spaces or line breaks give empty or odd
-			// tokens that float.Parse rejects; fewer than four values make First throw.
-			var data = this.Document.LastChild.InnerText.Split(new char[] { ' ' });
-			// float.Parse follows the current culture, so under a comma-decimal locale "0.5" is
-			// not read as one half.
-			var data2 = data.Select(s => float.Parse(s));
+			// The text is split on any XML white space; fewer than four values make First throw.
+			var data = this.Document.LastChild.InnerText.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			// COLLADA writes its numbers the same in every culture, so they are read invariantly.
+			var data2 = data.Select(s => float.Parse(s, CultureInfo.InvariantCulture));
 			this.X = data2.Skip(0).First();
 			this.Y = data2.Skip(1).First();
 			this.Z = data2.Skip(2).First();
