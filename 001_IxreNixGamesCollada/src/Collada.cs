@@ -68,8 +68,8 @@ namespace IxreNix.Games.Collada
                     .OfType<XPathNavigator>()
                     .SingleOrDefault();
 
-            // VERTEX is added before NORMAL so that its position in Inputs matches the interleave
-            // order used by ParsePrimitive.
+            // VERTEX is added before NORMAL, so it comes first in Inputs whatever the order of the
+            // elements; ParsePrimitive hands out indices by each input's offset.
             if (VertexInput != null)
             {
                 this.Inputs.Add(new ColladaGeometryTriangleInput(VertexInput.OuterXml));
@@ -86,17 +86,24 @@ namespace IxreNix.Games.Collada
         /// </summary>
         public void ParsePrimitive(Queue<int> p)
         {
-            // With no inputs the inner loop never dequeues, so a non-empty queue makes this loop
-            // run forever.
+            // Each vertex takes one index for each offset used by any input of the triangles,
+            // TEXCOORD and the like included; with no input one index is taken, so the loop ends.
+            XPathNavigator nav = Document.CreateNavigator();
+            int stride = nav.Select("/_:triangles/_:input/@offset", NamespaceManager)
+                    .OfType<XPathNavigator>()
+                    .Select(o => o.ValueAsInt + 1)
+                    .DefaultIfEmpty(1)
+                    .Max();
             while (p.Count > 0)
             {
+                // Each pass takes one vertex's indices and hands each input the one at its
+                // offset, so inputs that share an offset get the same index; with VERTEX at 0 and
+                // NORMAL at 1 the list 0,1,2,3 gives VERTEX 0,2 and NORMAL 1,3. If the count is
+                // not a multiple of the stride, Dequeue throws partway through a pass.
+                int[] vertex = Enumerable.Range(0, stride).Select(i => p.Dequeue()).ToArray();
                 foreach (ColladaGeometryTriangleInput input in Inputs)
                 {
-                    // Each pass hands one index to each input in list order, so indices must
-                    // interleave as VERTEX then NORMAL; with two inputs the list 0,1,2,3 gives
-                    // VERTEX 0,2 and NORMAL 1,3. If the count is not a multiple of the input
-                    // count, Dequeue throws partway through a pass.
-                    input.Add(p.Dequeue());
+                    input.Add(vertex[input.Offset]);
                 }
             }
         }

@@ -46,6 +46,22 @@ namespace IxreNix.Games.Collada
 			}
 		}
 
+		/// <summary>
+		/// The position of this input's index within each vertex's group of indices in the p element.
+		/// </summary>
+		public int Offset
+		{
+			get
+			{
+				var navigator = this.Document.CreateNavigator();
+				return navigator
+					.Select("/_:input/@offset", this.NamespaceManager)
+					.OfType<XPathNavigator>()
+					.Single()
+					.ValueAsInt;
+			}
+		}
+
 		public ColladaGeometryTriangleInput(string xml)
 		{
 			this.Indices = new List<int>();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using IxreNix.Games.Collada;
 using Xunit;
 
@@ -73,7 +74,7 @@ namespace IxreNix.Collada.Tests
 		}
 
 		[Fact]
-		public void ParsePrimitiveInterleavesVertexThenNormalAndThrowsOnAPartialPass()
+		public void ParsePrimitiveHandsOutIndicesByOffsetAndThrowsOnAPartialPass()
 		{
 			var xml = "<triangles " + Namespace + " material=\"m\" count=\"1\">"
 				+ "<input semantic=\"NORMAL\" source=\"#n\" offset=\"1\"/><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/></triangles>";
@@ -84,6 +85,15 @@ namespace IxreNix.Collada.Tests
 			Assert.Equal(new[] { 1, 3 }, triangle.Inputs[1].Indices);
 
 			Assert.Throws<InvalidOperationException>(() => new ColladaGeometryTriangle(xml).ParsePrimitive(new Queue<int>(new[] { 0, 1, 2 })));
+
+			var shared = new ColladaGeometryTriangle("<triangles " + Namespace + " material=\"m\" count=\"1\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/>"
+				+ "<input semantic=\"NORMAL\" source=\"#n\" offset=\"0\"/><input semantic=\"TEXCOORD\" source=\"#t\" offset=\"1\"/></triangles>");
+			shared.ParsePrimitive(new Queue<int>(new[] { 0, 9, 1, 9 }));
+			Assert.Equal(new[] { 0, 1 }, shared.Inputs[0].Indices);
+			Assert.Equal(new[] { 0, 1 }, shared.Inputs[1].Indices);
+
+			var unknown = new ColladaGeometryTriangle("<triangles " + Namespace + " material=\"m\" count=\"1\"><input semantic=\"TEXCOORD\" source=\"#t\" offset=\"0\"/></triangles>");
+			Assert.True(Task.Run(() => unknown.ParsePrimitive(new Queue<int>(new[] { 0, 1 }))).Wait(TimeSpan.FromSeconds(10)));
 		}
 
 		[Fact]
