@@ -9,7 +9,7 @@ using Xunit;
 namespace IxreNix.Collada.Tests
 {
 	/// <summary>
-	/// J2 to J4 through ColladaFile, and the parsing rules that they rest on.
+	/// Reading scenes, nodes and geometries through ColladaFile, and the parsing rules that they rest on.
 	/// </summary>
 	public class ColladaFileTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 namespace IxreNix.Collada.Tests
 {
 	/// <summary>
-	/// J1: the importer turns each geometry of a file into a mesh under one node.
+	/// The importer turns each geometry of a file into a mesh under one node.
 	/// </summary>
 	public class ColladaImporterTests
 	{
