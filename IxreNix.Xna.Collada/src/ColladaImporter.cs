@@ -19,7 +19,7 @@ namespace IxreNix.Xna.Collada {
                 MeshBuilder builder = MeshBuilder.StartMesh(geometry.Name);
                 // Only the first three components of each vertex are read, as x, y and z.
                 foreach (float[] vertex in geometry.GetVertices()) {
-                    builder.CreatePosition((float) vertex[0], (float) vertex[1], (float) vertex[2]);
+                    builder.CreatePosition(vertex[0], vertex[1], vertex[2]);
                 }
                 // Each index refers to a position created above, in creation order, and every
                 // three indices form one triangle, so the count should be a multiple of three.
