@@ -114,21 +114,21 @@ namespace IxreNix.Games.Collada
 		public IEnumerable<float[]> GetVertices()
 		{
 			// Exactly one input must have the VERTEX semantic, otherwise Single throws.
-			var vertice = this.Triangle.Inputs.Where(i => i.Semantic == "VERTEX").Single();
-			var vertices = this.Vertices.Inputs.Single();
+			var vertexInput = this.Triangle.Inputs.Where(i => i.Semantic == "VERTEX").Single();
+			var verticesInput = this.Vertices.Inputs.Single();
 			// The vertices element must have one input, and its source must match exactly one mesh
 			// source by id.
-			var sources = this.Sources.Where(s => s.Id == vertices.Source).Single();
+			var source = this.Sources.Where(s => s.Id == verticesInput.Source).Single();
 
 			// Positions are grouped in threes from the count attribute; a count of 9 gives
 			// vertices 0, 1 and 2 built from values 0-2, 3-5 and 6-8.
-			foreach (var vertexIndex in Enumerable.Range(0, sources.Array.Count / 3))
+			foreach (var vertexIndex in Enumerable.Range(0, source.Array.Count / 3))
 			{
 				// Skip walks from the start each time, so the cost grows with the square of the
 				// vertex count.
-				var x = sources.Array.Array.Skip(vertexIndex * 3).First();
-				var y = sources.Array.Array.Skip(vertexIndex * 3 + 1).First();
-				var z = sources.Array.Array.Skip(vertexIndex * 3 + 2).First();
+				var x = source.Array.Array.Skip(vertexIndex * 3).First();
+				var y = source.Array.Array.Skip(vertexIndex * 3 + 1).First();
+				var z = source.Array.Array.Skip(vertexIndex * 3 + 2).First();
 				yield return new float[] { x, y, z };
 			}
 		}
@@ -138,8 +138,8 @@ namespace IxreNix.Games.Collada
 		/// </summary>
 		public IEnumerable<int> GetVertexIndices()
 		{
-			var vertice = this.Triangle.Inputs.Where(i => i.Semantic == "VERTEX").Single();
-			foreach (var index in vertice.Indices)
+			var vertexInput = this.Triangle.Inputs.Where(i => i.Semantic == "VERTEX").Single();
+			foreach (var index in vertexInput.Indices)
 				yield return index;
 		}
 	}

@@ -45,11 +45,11 @@ namespace IxreNix.Games.Collada
 			// The text is split on any XML white space; fewer than four values make First throw.
 			var data = this.Document.LastChild.InnerText.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 			// COLLADA writes its numbers the same in every culture, so they are read invariantly.
-			var data2 = data.Select(s => float.Parse(s, CultureInfo.InvariantCulture));
-			this.X = data2.Skip(0).First();
-			this.Y = data2.Skip(1).First();
-			this.Z = data2.Skip(2).First();
-			this.Angle = data2.Skip(3).First();
+			var values = data.Select(s => float.Parse(s, CultureInfo.InvariantCulture));
+			this.X = values.Skip(0).First();
+			this.Y = values.Skip(1).First();
+			this.Z = values.Skip(2).First();
+			this.Angle = values.Skip(3).First();
 		}
 	}
 }
